@@ -3,9 +3,9 @@ using MyPhonePlugins;
 using System;
 using System.Threading.Tasks;
 
-using TaldevanClientToolsContracts.Model;
+using EspClientToolsContracts.Model;
 using NamedPipeWrapper;
-using TaldevanClientToolsContracts;
+using EspClientToolsContracts;
 
 namespace MeldeTo
 {
