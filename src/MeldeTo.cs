@@ -21,7 +21,7 @@ namespace MeldeTo
         [CRMPluginInitializer]
         public static void Loader(IMyPhoneCallHandler callHandler)
         {
-            PipeServer.StartAsync();
+            PipeServer.StartAsync().Wait();
             callHandler.OnCallStatusChanged += (sender, info) =>
             {
                 // Copies the eight fields into a new Call so the background write sends this
@@ -54,7 +54,7 @@ namespace MeldeTo
         [CRMPluginDispose]
         public static void Unloader()
         {
-            PipeServer.StopAsync();
+            PipeServer.StopAsync().Wait();
         }
     }
 }

@@ -18,7 +18,7 @@ namespace H.Pipes
         public Task StartAsync()
         {
             var stop = _stop = new CancellationTokenSource();
-            return Task.Run(() => Accept(stop.Token));
+            return Task.Run(() => { var task = Accept(stop.Token); return task.IsFaulted ? task : Task.CompletedTask; });
         }
 
         public Task WriteAsync(T value)
@@ -34,7 +34,7 @@ namespace H.Pipes
 
         public Task StopAsync()
         {
-            _stop?.Cancel();
+            _stop.Cancel();
             lock (_clients)
             {
                 _clients.ForEach(client => client.Dispose());

@@ -4,7 +4,6 @@ using System.IO.Pipes;
 using System.Threading;
 using Xunit;
 
-// One class: tests run in turn, so never two plugins on the pipe.
 public class PluginTests
 {
     [Theory, InlineData("MeldeTo.dll"), InlineData("MeldeTo.2.dll")]
